@@ -260,7 +260,29 @@ public class FPSController : MonoBehaviour
         HandleGravity();
         HandleJump();
         ApplyMovement();
+        CountSteps();
         InitializeGhostInterpolation();
+    }
+
+    private void CountSteps()
+    {
+        // Shares _shouldStopCountingSteps with the "Fiesty Dialogue" trigger, so the impatience
+        // event fires at most once.
+        if (!_shouldStartCountingSteps || _shouldStopCountingSteps)
+        {
+            return;
+        }
+        _stepsCount += new Vector2(_charController.velocity.x, _charController.velocity.z).magnitude * Time.fixedDeltaTime;
+        if (_stepsCount > _stepsThreshold)
+        {
+            _shouldStopCountingSteps = true;
+            OnPlayerImpatientActivity.RaiseEvent();
+            if (!_wallMovedTowardsPlayer)
+            {
+                _wallMovedTowardsPlayer = true;
+                MoveWallTowardsPlayer();
+            }
+        }
     }
 
 
