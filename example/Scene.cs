@@ -19,7 +19,6 @@ public class Scene
     const int PlayerLayer = 8, InteractableLayer = 9, GlassLayer = 10;
 
     public readonly FPSController player;
-    public readonly Transform cam;
     public readonly Material blink;
     public readonly GameObject pauseMenu, deathScreen, credits, interactIcon, wallToMove, wallToDisable;
     public readonly ParticleSystem land, ambient, headHit;
@@ -47,71 +46,81 @@ public class Scene
         wallToMove = Box("Moving Wall", new Vector3(6, 1, 1.754315f), new Vector3(0.5f, 2, 1));
         wallToDisable = Box("Wall Segment", new Vector3(6, 1, -4), new Vector3(0.5f, 2, 2));
 
-        var body = new GameObject("Player") { layer = PlayerLayer };
-        body.transform.position = new Vector3(0, 0.5f, 0);
+        var body = Place("Player", new Vector3(0, 0.5f, 0));
+        body.layer = PlayerLayer;
         body.AddComponent<CharacterController>().center = new Vector3(0, 1, 0);
-        cam = Child("Camera", body, new Vector3(0, 1.6f, 0)).AddComponent<Camera>().transform;
-        land = Child("Land Particles", body, Vector3.zero).AddComponent<ParticleSystem>();
+        land = Place("Land Particles", Vector3.zero, body).AddComponent<ParticleSystem>();
         land.duration = 0.5f;
-        ambient = Child("Ambient Particles", body, Vector3.zero).AddComponent<ParticleSystem>();
-        headHit = Child("Head Hit Particles", body, new Vector3(0, 2, 0)).AddComponent<ParticleSystem>();
+        ambient = Place("Ambient Particles", Vector3.zero, body).AddComponent<ParticleSystem>();
+        headHit = Place("Head Hit Particles", new Vector3(0, 2, 0), body).AddComponent<ParticleSystem>();
         headHit.duration = 0.5f;
         headHitAudio = body.AddComponent<AudioSource>();
         blink = new Material { name = "Blink" };
-        pauseMenu = Hidden("Pause Menu");
-        sensField = Child("Sensitivity Field", pauseMenu, Vector3.zero).AddComponent<TMP_InputField>();
-        deathScreen = Hidden("Death Screen");
-        credits = Hidden("Credits");
-        interactIcon = Hidden("Interact Icon");
+        pauseMenu = Place("Pause Menu", Vector3.zero);
+        sensField = Place("Sensitivity Field", Vector3.zero, pauseMenu).AddComponent<TMP_InputField>();
+        deathScreen = Place("Death Screen", Vector3.zero);
+        credits = Place("Credits", Vector3.zero);
+        interactIcon = Place("Interact Icon", Vector3.zero);
+        new[] { pauseMenu, deathScreen, credits, interactIcon }.ToList().ForEach(ui => ui.SetActive(false));
         queue = ScriptableObject.CreateInstance<NarratorAudioQueueSO>();
 
-        // Intro hands on when the player wakes; Awake chains to Nudge; muting cuts Nudge.
+        // Intro hands on when the player wakes; Awake chains to Nudge; muting cuts Nudge for Muted.
         var muted = Node("Muted", ("muted-1", 1, 0, null, null));
-        var nudge = Node("Nudge", ("nudge-1", 3, 0.5f, Event("OnMuteInputPerformed"), muted));
+        var nudge = Node("Nudge", ("nudge-1", 3, 0.5f, Event("OnMuteInputPerformed"), muted), ("nudge-2", 1, 0, null, null));
         var awake = Node("Awake", ("awake-1", 1, 0.2f, null, nudge));
         var intro = Node("Intro", ("intro-1", 1, 0.5f, null, null), ("intro-2", 1.5f, 0.3f, Event("OnPlayerWakeUpPerformed"), awake));
 
         player = body.AddComponent<FPSController>()
-            .Set("_groundedRadius", 0.2f).Set("_stepsThreshold", 5.0f)
-            .Set("_cam", cam.GetComponent<Camera>()).Set("_ghostBody", new GameObject("Ghost Body").transform)
+            .Set("_groundedRadius", 0.2f).Set("_stepsThreshold", 5.0f).Set("_groundedLayers", (LayerMask)1)
+            .Set("_cam", Place("Camera", new Vector3(0, 1.6f, 0), body).AddComponent<Camera>()).Set("_ghostBody", new GameObject("Ghost Body").transform)
             .Set("_landParicleSystem", land).Set("_interactIcon", interactIcon).Set("_blinkMaterial", blink)
             .Set("_ambientParticles", ambient).Set("_headHitParticleSystem", headHit).Set("_wallToMove", wallToMove)
             .Set("_pauseMenu", pauseMenu).Set("_sensInputField", sensField).Set("_deathScreenUI", deathScreen)
             .Set("_wallToDisable", wallToDisable).Set("_creditsScreenUI", credits)
             .Set("_headHitAudioSource", headHitAudio).Set("_headHitAudioClip", new AudioClip { name = "Head Hit", length = 0.5f })
-            .Set("sequence1NarratorNode", intro).Set("narratorAudioQueue", queue)
-            .Set("OnPlayerHeadHitPerformed", Event("OnPlayerHeadHitPerformed")).Set("OnPlayerWakeUpPerformed", Event("OnPlayerWakeUpPerformed"))
-            .Set("OnMuteInputPerformed", Event("OnMuteInputPerformed")).Set("OnPlayerImpatientActivity", Event("OnPlayerImpatientActivity"))
-            .Set("OnPlayerDeathPerformed", Event("OnPlayerDeathPerformed")).Set("_groundedLayers", (LayerMask)1);
+            .Set("sequence1NarratorNode", intro).Set("narratorAudioQueue", queue);
+        foreach (var name in new[] { "OnPlayerHeadHitPerformed", "OnPlayerWakeUpPerformed", "OnMuteInputPerformed", "OnPlayerImpatientActivity", "OnPlayerDeathPerformed" })
+        {
+            player.Set(name, Event(name));
+        }
 
         var narrator = new GameObject("Narrator");
         narratorAudio = narrator.AddComponent<AudioSource>();
         narrator.AddComponent<NarratorAudioManager>().Set("narratorAudioQueue", queue);
+
+        // The demo scripts and motion components, off the player's paths.
+        var cube = Place("Cube", new Vector3(-6, 1, 6));
+        cube.AddComponent<Renderer>().sharedMaterial = new Material();
+        cube.AddComponent<MaterialChanger>();
+        cube.AddComponent<RandomWalker>();
+        Place("BrownianA", new Vector3(4, 2, 8)).AddComponent<BrownianMotion>().Set("_relative", true).Set("_extent", new Vector3(1, 0.5f, 1));
+        Place("BrownianB", new Vector3(8, 0, 8)).AddComponent<BrownianMotion>().Set("_relative", false).Set("_extentOffset", new Vector3(-4, 2, 8))
+            .Set("_isNoise", true).Set("_interval", 1.0f).Set("_smoothness", 0.5f);
+        Place("Mover", new Vector3(10, 1, 10)).AddComponent<ConstantMotion>().Set("_translateVelocity", new Vector3(0, 0, 2))
+            .Set("_rotateAxis", new Vector3(0, 0, 90)).Set("_avoidanceFactor", 0.5f).Set("_ignoreLayers", (LayerMask)(1 << GlassLayer));
+        Box("Glass", new Vector3(10, 1, 13), new Vector3(2, 2, 0.2f), GlassLayer);
+        Box("Target Box", new Vector3(10, 1, 16), new Vector3(2, 2, 0.5f));
+        new GameObject("Follower").AddComponent<SmoothFollow>().Set("_source", body.transform).Set("_usePositionFilter", true)
+            .Set("_positionFollower", new Klak.Math.FloatInterpolator.Config { time = 0.5f });
     }
 
     GameObject Box(string name, Vector3 position, Vector3 size, int layer = 0, string triggerTag = null)
     {
-        var box = new GameObject(name) { layer = layer, tag = triggerTag ?? "Untagged" };
-        box.transform.position = position;
+        var box = Place(name, position);
+        box.layer = layer;
+        box.tag = triggerTag ?? "Untagged";
         var collider = box.AddComponent<BoxCollider>();
         collider.boxSize = size;
         collider.isTrigger = triggerTag != null;
         return box;
     }
 
-    static GameObject Child(string name, GameObject parent, Vector3 localPosition)
+    static GameObject Place(string name, Vector3 localPosition, GameObject parent = null)
     {
-        var child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        child.transform.localPosition = localPosition;
-        return child;
-    }
-
-    static GameObject Hidden(string name)
-    {
-        var ui = new GameObject(name);
-        ui.SetActive(false);
-        return ui;
+        var placed = new GameObject(name);
+        placed.transform.parent = parent?.transform;
+        placed.transform.localPosition = localPosition;
+        return placed;
     }
 
     // One asset a name, as the project's event assets are; raising it prints its name.

@@ -156,7 +156,7 @@ namespace UnityEditor
                 _values = _values.Select(v => value).ToArray();
                 modified = true;
             }
-            string shown = hasMultipleDifferentValues ? "—" : _values[0] is Object o ? o.name : Convert.ToString(_values[0], CultureInfo.InvariantCulture) ?? "None";
+            string shown = hasMultipleDifferentValues ? "—" : _values[0] is Object o ? o.name : Convert.ToString(_values[0] ?? "None", CultureInfo.InvariantCulture);
             EditorGUI.Row($"{(label?.text ?? displayName)}: {shown}{rect}");
         }
 

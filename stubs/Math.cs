@@ -14,7 +14,6 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         // Like the engine, a Vector3 becomes a Vector2 by dropping z.
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     public struct Vector3
@@ -140,17 +139,8 @@ namespace UnityEngine
         public static Color ColorHSV()
         {
             float h = value * 6, s = value, v = value;
-            int i = (int)h % 6;
-            float f = h - MathF.Floor(h), p = v * (1 - s), q = v * (1 - s * f), t = v * (1 - s * (1 - f));
-            return i switch
-            {
-                0 => new Color(v, t, p),
-                1 => new Color(q, v, p),
-                2 => new Color(p, v, t),
-                3 => new Color(p, q, v),
-                4 => new Color(t, p, v),
-                _ => new Color(v, p, q),
-            };
+            float Channel(float n) => v - v * s * Math.Clamp(Math.Min((n + h) % 6, 4 - (n + h) % 6), 0, 1);
+            return new Color(Channel(5), Channel(3), Channel(1));
         }
     }
 }

@@ -122,11 +122,6 @@ namespace UnityEngine
                 for (int i = 0; i < 3 && near <= far; i++)
                 {
                     float a = (box.min[i] - origin[i]) / direction[i], b = (box.max[i] - origin[i]) / direction[i];
-                    if (direction[i] == 0)
-                    {
-                        a = origin[i] > box.min[i] && origin[i] < box.max[i] ? float.MinValue : float.MaxValue;
-                        b = float.MaxValue;
-                    }
                     near = Math.Max(near, Math.Min(a, b));
                     far = Math.Min(far, Math.Max(a, b));
                 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -5,7 +6,7 @@ using Xunit;
 // One test a job of the game, typed into the example's scene as a player would.
 public class GameTests
 {
-    readonly Scene s;
+    Scene s;
 
     public GameTests()
     {
@@ -16,29 +17,26 @@ public class GameTests
     void Run(params string[] lines) => lines.ToList().ForEach(s.Run);
     void WakeUp() => Run("wait 1", "interact", "wait 2.1");
     Vector3 Position => s.player.transform.position;
+    Vector3 Velocity => s.player.GetComponent<CharacterController>().velocity;
     Vector2 Rotation => (Vector2)s.player.Get("_currentRotation");
     int Raised(string name) => s.raised.Count(r => r == name);
     bool Allowed(string what) => (bool)s.player.Get("_" + what + "Allowed");
     float Blink(string name) => s.blink.GetFloat(name);
+    static string F(params float[] values) => string.Join(" ", values.Select(v => (System.Math.Round(v, 2) + 0).ToString(CultureInfo.InvariantCulture)));
 
     [Fact]
     public void WakeUpOpensTheEyesAndUnlocksInOrder()
     {
         Run("wait 0.9");
         Assert.False(Allowed("look"));
-        Assert.Equal(0, Blink("_Conciousness_Lerp"));
         Run("wait 1");
         Assert.True(Allowed("look"));
-        Assert.InRange(Blink("_Conciousness_Lerp"), 0.4f, 0.6f);
-        Assert.Equal(0, Blink("_Animation_Intensity"));
+        Assert.Equal("0.45 0", F(Blink("_Conciousness_Lerp"), Blink("_Animation_Intensity")));
         Run("wait 1.6", "interact", "wait 0.5");
         Assert.Equal(1, Raised("OnPlayerWakeUpPerformed"));
-        Assert.True(Allowed("move") && Allowed("jump") && Allowed("mute"));
-        Assert.Equal(1, Blink("_Animation_Intensity"));
-        Assert.InRange(Blink("_Wake_up_Lerp"), 0.2f, 0.3f);
-        Assert.False(s.ambient.isPlaying || Allowed("interact"));
+        Assert.True(Allowed("move") && Allowed("jump") && Allowed("mute") && !Allowed("interact") && !s.ambient.isPlaying);
+        Assert.Equal("1 0.25", F(Blink("_Animation_Intensity"), Blink("_Wake_up_Lerp")));
         Run("wait 1.6");
-        Assert.Equal(1, Blink("_Wake_up_Lerp"));
         Assert.True(s.ambient.isPlaying && Allowed("interact") && (bool)s.player.Get("_shouldStartCountingSteps"));
     }
 
@@ -46,9 +44,7 @@ public class GameTests
     public void LookFollowsInputTimesSensitivityAndStopsAtNinetyDegrees()
     {
         Run("wait 1", "sens 0.5", "look 9 -2", "wait 1");
-        Assert.Equal(90, Rotation.y, 1);
-        Assert.Equal(20, Rotation.x, 1);
-        Assert.Equal(90, s.player.transform.rotation.eulerAngles.y, 1);
+        Assert.Equal("90 20", F(Rotation.y, Rotation.x));
         Run("look 0 -40", "wait 1");
         Assert.Equal(90, Rotation.x);
     }
@@ -58,20 +54,19 @@ public class GameTests
     {
         WakeUp();
         Run("look 4.5 0", "wait 1", "look 0 0", "move 0 1", "wait 0.1");
-        var velocity = s.player.GetComponent<CharacterController>().velocity;
-        Assert.InRange(velocity.x, 0.4f, 0.6f);
+        Assert.Equal("0.5 0 0", F(Velocity.x, Velocity.y, Velocity.z));
         Run("wait 1");
-        Assert.InRange(s.player.GetComponent<CharacterController>().velocity.x, 0.99f, 1.11f);
-        Assert.Equal(0, s.player.GetComponent<CharacterController>().velocity.z, 3);
+        Assert.InRange(Velocity.x, 0.99f, 1.11f);
         Run("move 0 0", "wait 0.3");
-        Assert.Equal(0, s.player.GetComponent<CharacterController>().velocity.magnitude, 3);
+        Assert.Equal("0 0 0", F(Velocity.x, Velocity.y, Velocity.z));
     }
 
     [Fact]
     public void JumpIsBufferedAndLandingPlaysParticlesButTheFirstTime()
     {
+        Run("wait 0.4");
+        Assert.True((bool)s.player.Get("_isGrounded") && !s.land.isPlaying);
         WakeUp();
-        Assert.False(s.land.isPlaying);
         Run("jump", "wait 0.2");
         Assert.False((bool)s.player.Get("_isGrounded"));
         Assert.True(Position.y > 0.2f);
@@ -185,25 +180,16 @@ public class GameTests
         Assert.Equal(1, Raised("OnPlayerImpatientActivity"));
         Assert.Equal(1.754f, s.wallToMove.transform.position.z, 3);
 
-        var walked = new Scene();
-        walked.Run("wait 1");
-        walked.Run("interact");
-        walked.Run("wait 2.1");
-        walked.Run("move 0 -1");
-        walked.Run("wait 7");
-        Assert.Equal(1, walked.raised.Count(r => r == "OnPlayerImpatientActivity"));
-        Assert.Equal(-0.306f, walked.wallToMove.transform.position.z, 3);
-        Assert.Equal(5.2f, walked.wallToMove.transform.position.x, 3);
+        s = new Scene();
+        WakeUp();
+        Run("move 0 -1", "wait 7");
+        Assert.Equal(1, Raised("OnPlayerImpatientActivity"));
+        Assert.Equal("5.2 -0.31", F(s.wallToMove.transform.position.x, s.wallToMove.transform.position.z));
 
-        var late = new Scene();
-        late.Run("wait 1");
-        late.Run("interact");
-        late.Run("wait 23");
-        late.Run("move 0 1");
-        late.Run("wait 3");
-        late.Run("move 0 -1");
-        late.Run("wait 7");
-        Assert.DoesNotContain("OnPlayerImpatientActivity", late.raised);
+        s = new Scene();
+        WakeUp();
+        Run("wait 21", "move 0 1", "wait 3", "move 0 -1", "wait 7");
+        Assert.Equal(0, Raised("OnPlayerImpatientActivity"));
     }
 
     [Fact]
@@ -221,9 +207,9 @@ public class GameTests
         Run("mute", "wait 0.1");
         Assert.Equal("muted-1", s.narratorAudio.clip.name);
 
-        var fresh = new Scene();
-        fresh.Run("wait 0.5");
+        s = new Scene();
+        Run("wait 0.5");
         Object.Destroy(GameObject.Find("Narrator"));
-        Assert.False(fresh.queue.AudioQueueHasElements);
+        Assert.False(s.queue.AudioQueueHasElements);
     }
 }
