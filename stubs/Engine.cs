@@ -146,8 +146,7 @@ namespace UnityEngine
         internal double resumeAt;
 
         // A null yield resumes next frame; WaitForSeconds after that many scaled seconds.
-        internal bool Ready => Engine.objects.Contains(owner.gameObject) &&
-            (routine.Current is WaitForSeconds ? Time.timeAsDouble >= resumeAt - 1e-6 : Time.frameCount > frame);
+        internal bool Ready => routine.Current is WaitForSeconds ? Time.timeAsDouble >= resumeAt - 1e-6 : Time.frameCount > frame;
 
         internal void Advance()
         {
@@ -264,7 +263,12 @@ namespace UnityEngine
             SendAll("Update");
             foreach (var coroutine in coroutines.ToList())
             {
-                if (!coroutine.done && coroutine.Ready)
+                // A destroyed object's coroutines end with it.
+                if (!objects.Contains(coroutine.owner.gameObject))
+                {
+                    coroutine.done = true;
+                }
+                else if (!coroutine.done && coroutine.Ready)
                 {
                     coroutine.Advance();
                 }
@@ -285,10 +289,11 @@ namespace UnityEngine
 
         static FieldInfo Field(object target, string field) => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
+        internal static IEnumerable<Component> ActiveComponents() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components);
+
         static void SendAll(string message)
         {
-            var behaviours = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>();
-            foreach (var behaviour in behaviours.Where(b => b.enabled && !unstarted.Contains(b)).ToList())
+            foreach (var behaviour in ActiveComponents().OfType<MonoBehaviour>().Where(b => b.enabled && !unstarted.Contains(b)).ToList())
             {
                 Send(behaviour, message);
             }

@@ -89,8 +89,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<CharacterController, List<Collider>> _contacts = new Dictionary<CharacterController, List<Collider>>();
 
-        internal static IEnumerable<Collider> All() =>
-            Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>();
+        internal static IEnumerable<Collider> All() => Engine.ActiveComponents().OfType<Collider>();
 
         internal static IEnumerable<Collider> Solid() => All().Where(c => !c.isTrigger);
 
