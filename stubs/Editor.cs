@@ -190,7 +190,15 @@ namespace UnityEditor
 
         internal static void Row(string text) => rows.Add(new string(' ', indentLevel * 2) + text);
 
-        public static void Slider(Rect position, SerializedProperty property) => PropertyField(position, property);
+        // A value typed past either end is clamped to it, as the slider's field does.
+        public static void Slider(Rect position, SerializedProperty property, float leftValue, float rightValue)
+        {
+            if (edits.TryGetValue(property.propertyPath, out var text))
+            {
+                edits[property.propertyPath] = Mathf.Clamp(float.Parse(text, CultureInfo.InvariantCulture), leftValue, rightValue).ToString(CultureInfo.InvariantCulture);
+            }
+            PropertyField(position, property);
+        }
 
         public static bool PropertyField(Rect position, SerializedProperty property, GUIContent label = null)
         {

@@ -121,6 +121,10 @@ public class GameTests
         Assert.Equal(1.23f, FPSController._lookSensitivityMultiplier);
         Assert.False(s.pauseMenu.activeSelf);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        s.sensField.text = "fast";
+        Run("pause", "pause");
+        Assert.Equal(1.23f, FPSController._lookSensitivityMultiplier);
+        Assert.False(s.pauseMenu.activeSelf);
         Run("sens");
         Assert.Equal(1, FPSController._lookSensitivityMultiplier);
     }
@@ -208,7 +212,11 @@ public class GameTests
         Assert.Equal("muted-1", s.narratorAudio.clip.name);
 
         s = new Scene();
+        s.player.gameObject.SetActive(false);
+        Run("wait 0.1");
+        s.player.gameObject.SetActive(true);
         Run("wait 0.5");
+        Assert.Equal("intro-1", s.narratorAudio.clip.name);
         Object.Destroy(GameObject.Find("Narrator"));
         Assert.False(s.queue.AudioQueueHasElements);
     }

@@ -235,9 +235,8 @@ public class FPSController : MonoBehaviour
 
     void UpdateSensitityMultiplier()
     {
-        // An empty field means 1. Any other text goes through float.Parse, which throws on text it
-        // cannot parse.
-        _lookSensitivityMultiplier = _sensInputField.text == "" ? 1 : float.Parse(_sensInputField.text);
+        // An empty field means 1. Text that is not a number keeps the current multiplier.
+        _lookSensitivityMultiplier = _sensInputField.text == "" ? 1 : float.TryParse(_sensInputField.text, out float typed) ? typed : _lookSensitivityMultiplier;
         // Truncates toward zero to two decimals, so 1.239 becomes 1.23 and -1.239 becomes -1.23.
         _lookSensitivityMultiplier *= 100;
         _lookSensitivityMultiplier = (int)_lookSensitivityMultiplier;
@@ -432,7 +431,7 @@ public class FPSController : MonoBehaviour
         // Pitch stays within ±90 degrees so the camera cannot flip over.
         _currentRotation.x = Mathf.Clamp(_currentRotation.x, -90.0f, 90.0f);
 
-        _cam.transform.localRotation = Quaternion.Euler(_currentRotation.x, 0f, 0f);
+        _cam.transform.localRotation = Quaternion.Euler(_cam.transform.localRotation.eulerAngles.x, 0f, 0f);
         transform.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
         _ghostBody.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
     }
@@ -483,7 +482,7 @@ public class FPSController : MonoBehaviour
             if (_currentVelocity.y - magnetismIteration < -_groundedMagnetismVelocity)
             {
                 // Shortens the last step so it lands near the limit instead of passing it.
-                magnetismIteration = Mathf.Abs(_groundedMagnetismVelocity - _currentVelocity.y);
+                magnetismIteration = Mathf.Abs(_groundedMagnetismVelocity + _currentVelocity.y);
             }
             if (_currentVelocity.y > -_groundedMagnetismVelocity)
             {
@@ -820,8 +819,8 @@ public class FPSController : MonoBehaviour
         _blinkMaterial.SetFloat("_Animation_Intensity", 0);
         transform.rotation = _initialRotation;
         _currentRotation = _initialRotation.eulerAngles;
-        _cam.transform.rotation = _initialCamRotation;
-        _cam.transform.localRotation = Quaternion.Euler(_cam.transform.rotation.x, 0f, 0f);
+        _cam.transform.localRotation = _initialCamRotation;
+        _cam.transform.localRotation = Quaternion.Euler(_cam.transform.localRotation.eulerAngles.x, 0f, 0f);
         transform.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
         _ghostBody.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
         // The CharacterController must be disabled while teleporting, or it overrides the position

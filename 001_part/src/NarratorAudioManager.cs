@@ -28,7 +28,7 @@ public class NarratorAudioManager : MonoBehaviour
             {
                 PlayAudio();
             }
-            else if(currentAudioPlaying.nextNodeSwitchingEvent == null && currentAudioPlaying.nextNarratorNode!=null)
+            else if(currentAudioPlaying != null && currentAudioPlaying.nextNodeSwitchingEvent == null && currentAudioPlaying.nextNarratorNode!=null)
             {
                 narratorAudioQueue.ClearAndEnqueueListInNarratorAudioList(currentAudioPlaying.nextNarratorNode);
             }
@@ -67,5 +67,10 @@ public class NarratorAudioManager : MonoBehaviour
         // The queue is a shared asset, so it is reset here to keep lines from carrying over
         // between runs.
         narratorAudioQueue.ResetAudioList();
+        // The event is a shared asset too, so the handler must not outlive the manager.
+        if (currentAudioStoppingEvent != null)
+        {
+            currentAudioStoppingEvent.OnEventRaised -= HandleAudioStoppingEvent;
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace Klak.Math
                 line.height = EditorGUIUtility.singleLineHeight;
 
                 line.y = position.y;
-                EditorGUI.Slider(line, property.FindPropertyRelative("time"));
+                EditorGUI.Slider(line, property.FindPropertyRelative("time"), 0, 1);
 
                 line.y += line.height + hlm;
                 EditorGUI.PropertyField(
