@@ -45,6 +45,7 @@ public class GameTests
     {
         Run("wait 1", "sens 0.5", "look 9 -2", "wait 1");
         Assert.Equal("90 20", F(Rotation.y, Rotation.x));
+        Assert.Equal(20, ((Camera)s.player.Get("_cam")).transform.localRotation.eulerAngles.x, 2);
         Run("look 0 -40", "wait 1");
         Assert.Equal(90, Rotation.x);
     }

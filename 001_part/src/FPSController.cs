@@ -431,7 +431,7 @@ public class FPSController : MonoBehaviour
         // Pitch stays within ±90 degrees so the camera cannot flip over.
         _currentRotation.x = Mathf.Clamp(_currentRotation.x, -90.0f, 90.0f);
 
-        _cam.transform.localRotation = Quaternion.Euler(_cam.transform.localRotation.eulerAngles.x, 0f, 0f);
+        _cam.transform.localRotation = Quaternion.Euler(_currentRotation.x, 0f, 0f);
         transform.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
         _ghostBody.localRotation = Quaternion.Euler(0f, _currentRotation.y, 0f);
     }
