@@ -13,49 +13,49 @@ namespace Klak.Motion
             // drawing, so the fields never show stale data.
             serializedObject.Update();
 
-            var efoffset = serializedObject.FindProperty("_extentOffset");
-            var fextent = serializedObject.FindProperty("_extent");
-            var efisNoise = serializedObject.FindProperty("_isNoise");
-            var efrotation = serializedObject.FindProperty("_rotation");
-            var efinterval = serializedObject.FindProperty("_interval");
-            var efsmoothness = serializedObject.FindProperty("_smoothness");
-            var ef_relative = serializedObject.FindProperty("_relative");
+            var extentOffset = serializedObject.FindProperty("_extentOffset");
+            var extent = serializedObject.FindProperty("_extent");
+            var isNoise = serializedObject.FindProperty("_isNoise");
+            var rotation = serializedObject.FindProperty("_rotation");
+            var interval = serializedObject.FindProperty("_interval");
+            var smoothness = serializedObject.FindProperty("_smoothness");
+            var relative = serializedObject.FindProperty("_relative");
 
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Brownian Motion", EditorStyles.boldLabel);
             EditorGUILayout.Space();
 
-            EditorGUILayout.PropertyField(ef_relative);
+            EditorGUILayout.PropertyField(relative);
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Translation");
             EditorGUILayout.Space();
 
-            EditorGUILayout.PropertyField(efoffset);
-            EditorGUILayout.PropertyField(fextent);
+            EditorGUILayout.PropertyField(extentOffset);
+            EditorGUILayout.PropertyField(extent);
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Rotation");
             EditorGUILayout.Space();
 
-            EditorGUILayout.PropertyField(efrotation, new GUIContent("Axis/angle"));
+            EditorGUILayout.PropertyField(rotation, new GUIContent("Axis/angle"));
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Noise");
             EditorGUILayout.Space();
 
-            EditorGUILayout.PropertyField(efisNoise);
+            EditorGUILayout.PropertyField(isNoise);
             // Interval and smoothness only apply while noise is on. With a mixed multi-selection,
             // boolValue reflects just one object, so the sub-fields stay hidden until all selected
             // objects agree.
-            if (!efisNoise.hasMultipleDifferentValues && efisNoise.boolValue)
+            if (!isNoise.hasMultipleDifferentValues && isNoise.boolValue)
             {
                 // Raise the indent for the nested fields and restore it after, since indentLevel
                 // is global editor state.
                 EditorGUI.indentLevel++;
-                EditorGUILayout.PropertyField(efinterval);
-                EditorGUILayout.PropertyField(efsmoothness);
+                EditorGUILayout.PropertyField(interval);
+                EditorGUILayout.PropertyField(smoothness);
                 EditorGUI.indentLevel--;
             }
             // Writes the edits back to all selected objects, with undo support; edits made above

@@ -10,10 +10,10 @@ namespace Klak.Motion
         public override void OnInspectorGUI()
         {
             serializedObject.Update();
-            var tv = serializedObject.FindProperty("_translateVelocity");
-            var rav = serializedObject.FindProperty("_rotateAxis");
-            var an = serializedObject.FindProperty("_avoidanceFactor");
-            var ef = serializedObject.FindProperty("_ignoreLayers");
+            var translateVelocity = serializedObject.FindProperty("_translateVelocity");
+            var rotateAxis = serializedObject.FindProperty("_rotateAxis");
+            var avoidanceFactor = serializedObject.FindProperty("_avoidanceFactor");
+            var ignoreLayers = serializedObject.FindProperty("_ignoreLayers");
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Constant Motion", EditorStyles.boldLabel);
             EditorGUILayout.Space();
@@ -21,7 +21,7 @@ namespace Klak.Motion
             // Wide mode keeps a vector field on one line beside its label. It is reset right after
             // so later fields keep the default layout.
             EditorGUIUtility.wideMode = true;
-            EditorGUILayout.PropertyField(tv);
+            EditorGUILayout.PropertyField(translateVelocity);
             EditorGUIUtility.wideMode = false;
 
             EditorGUILayout.Space();
@@ -29,17 +29,17 @@ namespace Klak.Motion
             EditorGUILayout.Space();
 
             EditorGUIUtility.wideMode = true;
-            EditorGUILayout.PropertyField(rav, new GUIContent("Axis/angular velocity"));
+            EditorGUILayout.PropertyField(rotateAxis, new GUIContent("Axis/angular velocity"));
             EditorGUIUtility.wideMode = false;
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Self-Avoid");
             EditorGUILayout.Space();
 
-            EditorGUILayout.PropertyField(an, new GUIContent("Turning time"));
+            EditorGUILayout.PropertyField(avoidanceFactor, new GUIContent("Turning time"));
             // Passing true draws the property's children as well, rather than only its top-level
             // foldout.
-            EditorGUILayout.PropertyField(ef, true);
+            EditorGUILayout.PropertyField(ignoreLayers, true);
             // Commits the edits to every selected object; skipping it discards the changes.
             serializedObject.ApplyModifiedProperties();
         }

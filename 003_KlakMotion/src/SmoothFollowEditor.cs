@@ -11,7 +11,7 @@ namespace Klak.Motion
         {
             serializedObject.Update();
 
-            var ss = serializedObject.FindProperty("_source");
+            var source = serializedObject.FindProperty("_source");
             var positionFollower = serializedObject.FindProperty("_positionFollower");
             var rotationFollower = serializedObject.FindProperty("_rotationFollower");
             var usePositionFilter = serializedObject.FindProperty("_usePositionFilter");
@@ -19,7 +19,7 @@ namespace Klak.Motion
 
             EditorGUILayout.Space();
             EditorGUILayout.LabelField("Klak/Motion/Smooth Follow", EditorStyles.boldLabel);
-            EditorGUILayout.PropertyField(ss);
+            EditorGUILayout.PropertyField(source);
             EditorGUILayout.Space();
 
             EditorGUILayout.PropertyField(usePositionFilter);
