@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test a job of the game, typed into the example's scene as a player would.
+// The game, typed into the example's scene as a player would.
 public class GameTests
 {
     Scene s;

@@ -4,7 +4,7 @@ using Klak.Motion;
 using UnityEngine;
 using Xunit;
 
-// One test a job of the motion components and their inspectors, in the example's scene.
+// The motion components and their inspectors, in the example's scene.
 public class MotionTests
 {
     readonly Scene s = new Scene();
